@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Security.Permissions;
@@ -52,6 +53,20 @@ namespace Selralin
 		private static void RainWorld_OnModsInit(On.RainWorld.orig_OnModsInit orig, RainWorld self)
 		{
 			orig(self);
+			Init();
+			// A character unlocked at an earlier start is added again, and its offer skipped.
+			string unlocked = File.Exists(UnlockFile) ? File.ReadAllText(UnlockFile) : "";
+			if (unlocked.Contains("delicious")) AddFood();
+			if (unlocked.Contains("nightowl")) AddOwl();
+			Selralin.all.NoYouDontWantToLookThisHook.OnModsInit(() => Remember("delicious"), () => Remember("nightowl"), FoodLoaded, OwlLoaded);
+		}
+
+		private static string UnlockFile => Path.Combine(Paths.ConfigPath, "renlenor.fknver.unlocked");
+
+		private static void Remember(string character)
+		{
+			Directory.CreateDirectory(Paths.ConfigPath);
+			File.AppendAllText(UnlockFile, character + "\n");
 		}
 
 		private static void Init()

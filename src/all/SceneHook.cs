@@ -74,4 +74,10 @@ internal static partial class SceneHook {
             HeavyTexturesCache.LoadAndCacheAtlasFromTexture(self.fileName, self.texture, false);
         } else orig.Invoke(self, folder);
     }
+
+    private static void MenuDepthIllustration_ctor(On.Menu.MenuDepthIllustration.orig_ctor orig, MenuDepthIllustration self, Menu.Menu menu, MenuObject owner, string folder, string fileName, Vector2 pos, float depth, MenuDepthIllustration.MenuShader shader) {
+        orig.Invoke(self, menu, owner, folder, fileName, pos, depth, shader);
+        // Illustrations made with the HoloMenu shader draw with the shader registered in OnModsInit.
+        if (shader != null && shader == Enums.Scene.HoloMenu) self.sprite.shader = Custom.rainWorld.Shaders["HoloMenu"];
+    }
 }
