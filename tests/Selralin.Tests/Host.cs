@@ -16,9 +16,10 @@ internal static class Host
 {
     /// <summary>
     /// A fresh start: no hook attached, nothing registered or remembered; then the loader loads the
-    /// plug-in, Unity calls OnEnable and the game runs its mods init.
+    /// plug-in, Unity calls OnEnable and the game runs its mods init. A config folder of an earlier
+    /// start brings back what it remembers.
     /// </summary>
-    public static RainWorld Start()
+    public static RainWorld Start(string configPath = null)
     {
         foreach (var type in typeof(RainWorld).Assembly.GetTypes().Where(t => t.Namespace is "IL" || t.Namespace?.StartsWith("On") == true))
             foreach (var hooks in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic)) hooks.SetValue(null, null);
@@ -27,7 +28,8 @@ internal static class Host
         NotThisPlugin.RemoveOwl();
         FoodHook.InBattleRoom.Clear();
         FoodHook.hellEffect = -1f;
-        Paths.ConfigPath = Directory.CreateTempSubdirectory().FullName;
+        ModManager.JollyCoop = false;
+        Paths.ConfigPath = configPath ?? Directory.CreateTempSubdirectory().FullName;
 
         var rainWorld = new RainWorld();
         var plugin = typeof(NotThisPlugin).Assembly.GetTypes().Single(t => t.GetCustomAttribute<BepInPlugin>() != null);
