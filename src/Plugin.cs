@@ -121,6 +121,7 @@ namespace Selralin
         	Selralin.owl.OwlHook.Disable();
 					Selralin.owl.OwlGraphicsHook.Disable();
         	Enums.UnregisterAll();
+        	enumLoaded = false;
         	loaded = false;
         }
         

@@ -52,6 +52,7 @@ internal static partial class SceneHook {
 
         Custom.rainWorld.Shaders.Remove("TimePausedGrid");
         Custom.rainWorld.Shaders.Remove("TimeShockWave");
+        Custom.rainWorld.Shaders.Remove("HoloMenu");
     }
 
     private static void SlugcatSelectMenu_ctor(On.Menu.SlugcatSelectMenu.orig_ctor orig, SlugcatSelectMenu self, ProcessManager manager) {

@@ -55,6 +55,12 @@ internal static class Host
         return abstractRoom.realizedRoom;
     }
 
+    /// <summary>A room of air inside walls, seven tiles wide and four high.</summary>
+    public static readonly string[] Box = ["#######", "#.....#", "#.....#", "#######"];
+
+    /// <summary>How many hooks an On event holds.</summary>
+    public static int Hooks(Type on, string name) => ((Delegate)on.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.GetInvocationList().Length ?? 0;
+
     public static AbstractCreature Spawn(AbstractRoom room, CreatureTemplate.Type type, int x, int y)
     {
         var creature = new AbstractCreature(room.world, StaticWorld.GetCreatureTemplate(type), null, new WorldCoordinate(room.index, x, y, -1), room.world.game.GetNewID());

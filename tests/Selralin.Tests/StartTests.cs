@@ -16,7 +16,10 @@ public class StartTests
         Assert.NotNull(Enums.Scene.HoloMenu);
         foreach (var shader in new[] { "TimePausedGrid", "TimeShockWave", "HoloMenu" })
             Assert.Equal(shader, rainWorld.Shaders[shader].shader.name);
-        // A hook of each set runs: the owl's night, the food camera, the sleep screen's offer.
-        Assert.NotNull(typeof(On.Room).GetField("NowViewed", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+        // Each hook set is attached: the food and owl hooks, the scenes, the sleep screen's offers.
+        Assert.Equal(2, Host.Hooks(typeof(On.Player), "Grabability"));
+        Assert.Equal(1, Host.Hooks(typeof(On.PlayerGraphics), "InitiateSprites"));
+        Assert.Equal(1, Host.Hooks(typeof(On.Menu.MenuDepthIllustration), "ctor"));
+        Assert.Equal(1, Host.Hooks(typeof(On.Menu.SleepAndDeathScreen), "GetDataFromGame"));
     }
 }
