@@ -87,6 +87,9 @@ namespace Selralin.food
                                 // that the link can be restored later.
                                 connections = new int[this.room.abstractRoom.connections.Length];
                                 Array.Copy(this.room.abstractRoom.connections, connections, connections.Length);
+                                // Set before the connections are cut, so an error while cutting
+                                // them unwinds the lock.
+                                inBattle = true;
                                 for (int i = 0; i < connections.Length; i++)
                                 {
                                     int index = Array.IndexOf(this.room.world.GetAbstractRoom(connections[i]).connections, this.room.abstractRoom.index);
@@ -97,7 +100,6 @@ namespace Selralin.food
                                     this.room.abstractRoom.connections[i] = -1;
                                 }
 
-                                inBattle = true;
                                 MusicEvent musicEvent = new MusicEvent
                                 {
                                     maxThreatLevel = float.MaxValue,

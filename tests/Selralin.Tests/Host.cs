@@ -58,6 +58,20 @@ internal static class Host
     /// <summary>A room of air inside walls, seven tiles wide and four high.</summary>
     public static readonly string[] Box = ["#######", "#.....#", "#.....#", "#######"];
 
+    /// <summary>Makes the creatures of a kind eat slugcats.</summary>
+    public static void Hostile(CreatureTemplate.Type type) =>
+        StaticWorld.GetCreatureTemplate(type).relationships[CreatureTemplate.Type.Slugcat.Index] = new(CreatureTemplate.Relationship.Type.Eats, 1f);
+
+    /// <summary>The game's ticks, each drawn.</summary>
+    public static void Tick(Room room, int ticks)
+    {
+        for (var i = 0; i < ticks; i++)
+        {
+            room.game.Update();
+            room.game.GrafUpdate(0.5f);
+        }
+    }
+
     /// <summary>How many hooks an On event holds.</summary>
     public static int Hooks(Type on, string name) => ((Delegate)on.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.GetInvocationList().Length ?? 0;
 
