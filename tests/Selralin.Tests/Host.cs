@@ -75,6 +75,13 @@ internal static class Host
     /// <summary>How many hooks an On event holds.</summary>
     public static int Hooks(Type on, string name) => ((Delegate)on.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.GetInvocationList().Length ?? 0;
 
+    public static Spear Spear(Room room, int x, int y)
+    {
+        var spear = new AbstractSpear(room.world, null, new WorldCoordinate(room.abstractRoom.index, x, y, -1), room.game.GetNewID(), false);
+        room.abstractRoom.AddEntity(spear);
+        return (Spear)spear.realizedObject;
+    }
+
     public static AbstractCreature Spawn(AbstractRoom room, CreatureTemplate.Type type, int x, int y)
     {
         var creature = new AbstractCreature(room.world, StaticWorld.GetCreatureTemplate(type), null, new WorldCoordinate(room.index, x, y, -1), room.world.game.GetNewID());

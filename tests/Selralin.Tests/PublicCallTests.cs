@@ -33,8 +33,7 @@ public class PublicCallTests
     public void ForceDisableDetachesEveryPartAndForceInitBringsEachBackOnce()
     {
         var room = Host.Play(SlugName.Owl, "SU_A01", [], Host.Box, (CreatureTemplate.Type.Slugcat, 2, 1));
-        var spear = new AbstractSpear(room.world, null, new WorldCoordinate(1, 3, 1, -1), room.game.GetNewID(), false);
-        room.abstractRoom.AddEntity(spear);
+        var spear = Host.Spear(room, 3, 1);
         NotThisPlugin.AddFood();
         NotThisPlugin.AddOwl();
 
@@ -50,7 +49,7 @@ public class PublicCallTests
         Assert.Equal(2, Host.Hooks(typeof(On.Player), "Grabability"));
         // A hook of each set runs again: the owl's, its graphics', the food's and the scenes'.
         var player = room.PlayersInRoom.Single();
-        Assert.Equal(Player.ObjectGrabability.CantGrab, player.Grabability(spear.realizedObject));
+        Assert.Equal(Player.ObjectGrabability.CantGrab, player.Grabability(spear));
         Assert.Equal("Hologram", new RoomCamera.SpriteLeaser(player.graphicsModule, room.game.cameras[0]).sprites[0].shader.name);
         FoodHook.hellEffect = 1f;
         new RoomCamera(room.game, 1);
