@@ -393,19 +393,12 @@ public class CosmeticSprite : UpdatableAndDeletable, IDrawable
     }
 }
 
-/// <summary>A light that goes out unless whatever it is tied to keeps it alive each tick.</summary>
 public class LightSource(Vector2 pos, bool environmentalLight, Color color, UpdatableAndDeletable tiedToObject) : CosmeticSprite
 {
     public Vector2 pos = pos;
     public Color color = color;
     public UpdatableAndDeletable tiedToObject = tiedToObject;
-    public bool stayAlive = true;
-
-    public override void Update(bool eu)
-    {
-        if (!stayAlive) Destroy();
-        stayAlive = false;
-    }
+    public bool stayAlive;
 }
 
 public class LightningBolt(Vector2 from, Vector2 target, int type, float width, float lifeTime, float lightness, float hue, bool lightningParam) : CosmeticSprite
