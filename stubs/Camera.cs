@@ -14,7 +14,7 @@ public class RoomPalette
 public class RoomCamera
 {
     public RainWorldGame game;
-    public int cameraNumber, currentCameraPosition, paletteA, paletteB;
+    public int currentCameraPosition, paletteA, paletteB;
     public Room room;
     public HUD.HUD hud;
     public VirtualMicrophone virtualMicrophone;
@@ -31,7 +31,6 @@ public class RoomCamera
     public RoomCamera(RainWorldGame game, int cameraNumber) => Hooks.Chain<On.RoomCamera.orig_ctor>((self, g, n) =>
     {
         self.game = g;
-        self.cameraNumber = n;
         self.virtualMicrophone = new VirtualMicrophone(self);
         self.shortcutGraphics = new ShortcutGraphics(self);
     })(this, game, cameraNumber);

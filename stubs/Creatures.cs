@@ -147,8 +147,6 @@ public static class StaticWorld
 
 public class AbstractCreatureAI(World world, AbstractCreature parent)
 {
-    public World world = world;
-    public AbstractCreature parent = parent;
     public WorldCoordinate destination = parent.pos;
 }
 
@@ -170,7 +168,7 @@ public class BodyChunk(PhysicalObject owner, int index, Vector2 pos, float rad, 
     public PhysicalObject owner = owner;
     public int index = index;
     public Vector2 pos = pos, lastPos = pos, vel;
-    public float rad = rad, mass = mass;
+    public float mass = mass;
 }
 
 public class PhysicalObject(AbstractPhysicalObject abstractPhysicalObject) : UpdatableAndDeletable
@@ -353,7 +351,7 @@ public class Player : Creature
     public struct InputPackage
     {
         public int x, y;
-        public bool jmp, pckp, thrw, mp;
+        public bool jmp, pckp, mp;
     }
 
     public enum ObjectGrabability
@@ -361,8 +359,7 @@ public class Player : Creature
         CantGrab,
         OneHand,
         BigOneHand,
-        TwoHands,
-        Drag
+        TwoHands
     }
 }
 
@@ -574,8 +571,6 @@ public static class IconSymbol
     public struct IconSymbolData(CreatureTemplate.Type critType, AbstractPhysicalObject.AbstractObjectType itemType, int intData)
     {
         public CreatureTemplate.Type critType = critType;
-        public AbstractPhysicalObject.AbstractObjectType itemType = itemType;
-        public int intData = intData;
     }
 }
 

@@ -103,7 +103,6 @@ public class MainLoopProcess(ProcessManager manager, ProcessManager.ProcessID ID
 public class SlugcatStats(SlugcatStats.Name name, bool malnourished)
 {
     public Name name = name;
-    public bool malnourished = malnourished;
 
     public class Name(string value, bool register = false) : ExtEnum<Name>(value, register)
     {
@@ -166,7 +165,7 @@ public class StoryGameSession(RainWorldGame game, SlugcatStats.Name saveStateNum
 
 public struct EntityID(int spawner, int number)
 {
-    public int spawner = spawner, number = number;
+    public int number = number;
 }
 
 /// <summary>

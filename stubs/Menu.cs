@@ -51,7 +51,6 @@ namespace Menu
 
     public class SimpleButton(Menu menu, MenuObject owner, string signalText) : MenuObject(menu, owner)
     {
-        public string signalText = signalText;
         public RoundedRect roundedRect = new(menu, owner);
         public HSLColor labelColor;
     }
@@ -130,11 +129,8 @@ namespace Menu
     /// <summary>A scene of illustrations: a registered scene's come from its JSON's "images".</summary>
     public class MenuScene : MenuObject
     {
-        public SceneID sceneID;
-
         public MenuScene(Menu menu, MenuObject owner, SceneID sceneID) : base(menu, owner)
         {
-            this.sceneID = sceneID;
             if (!CustomScene.Registry.TryGet(sceneID, out var scene)) return;
             var folder = (string)scene.json["scene_folder"];
             foreach (var image in scene.json["images"])
@@ -153,16 +149,13 @@ namespace Menu
 
     public class MenuIllustration : MenuObject
     {
-        public string fileName, folder;
-        public Vector2 pos;
+        public string fileName;
         public Texture2D texture;
         public FSprite sprite;
 
         public MenuIllustration(Menu menu, MenuObject owner, string folder, string fileName, Vector2 pos, bool crispPixels, bool anchorCenter) : base(menu, owner)
         {
-            this.folder = folder;
             this.fileName = fileName;
-            this.pos = pos;
             LoadFile(folder);
             sprite = new FSprite(fileName);
         }

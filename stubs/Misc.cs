@@ -9,8 +9,6 @@ public struct HSLColor(float hue, float saturation, float lightness)
 
     public static HSLColor Lerp(HSLColor a, HSLColor b, float t) =>
         new(Mathf.Lerp(a.hue, b.hue, t), Mathf.Lerp(a.saturation, b.saturation, t), Mathf.Lerp(a.lightness, b.lightness, t));
-
-    public Color rgb => RWCustom.Custom.HSL2RGB(hue, saturation, lightness);
 }
 
 namespace RWCustom
@@ -96,7 +94,7 @@ namespace MoreSlugcats
     /// <summary>A chain of the void stretched between two points of a room.</summary>
     public class VoidChain(Room room, Vector2 posA, Vector2 posB) : CosmeticSprite
     {
-        public Vector2 stuckPosA = posA, stuckPosB = posB;
+        public Vector2 stuckPosA = posA;
         public float proximityAlpha, colorFlash;
     }
 }

@@ -254,7 +254,6 @@ public class ShortcutHelper : UpdatableAndDeletable
     public class ShortcutPusher(Room room, bool pushOut, IntVector2 shortcutPos, IntVector2 shortcutDir)
     {
         public bool pushOut = pushOut;
-        public IntVector2 shortcutPos = shortcutPos;
 
         public void LookForNeighbors(Room room, ShortcutPusher other)
         {
@@ -280,19 +279,10 @@ public class ShortcutHandler(RainWorldGame game)
 
     public class ShortCutVessel
     {
-        public IntVector2 pos;
-        public Creature creature;
-        public AbstractRoom room;
         public int wait;
 
         public ShortCutVessel(IntVector2 pos, Creature creature, AbstractRoom room, int wait) =>
-            Hooks.Chain<On.ShortcutHandler.ShortCutVessel.orig_ctor>((self, p, c, r, w) =>
-            {
-                self.pos = p;
-                self.creature = c;
-                self.room = r;
-                self.wait = w;
-            })(this, pos, creature, room, wait);
+            Hooks.Chain<On.ShortcutHandler.ShortCutVessel.orig_ctor>((self, p, c, r, w) => self.wait = w)(this, pos, creature, room, wait);
     }
 }
 
@@ -333,8 +323,6 @@ public static class SharedPhysics
         public PhysicalObject obj = obj;
         public BodyChunk chunk = chunk;
         public PhysicalObject.Appendage.Pos onAppendagePos = onAppendagePos;
-        public bool hitSomething = hitSomething;
-        public Vector2 collisionPoint = collisionPoint;
     }
 
     /// <summary>The first solid tile on the line, stepping a quarter tile at a time.</summary>
@@ -395,8 +383,6 @@ public class CosmeticSprite : UpdatableAndDeletable, IDrawable
 
 public class LightSource(Vector2 pos, bool environmentalLight, Color color, UpdatableAndDeletable tiedToObject) : CosmeticSprite
 {
-    public Vector2 pos = pos;
-    public Color color = color;
     public UpdatableAndDeletable tiedToObject = tiedToObject;
     public bool stayAlive;
 }
