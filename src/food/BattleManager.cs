@@ -19,7 +19,7 @@ namespace Selralin.food
         int checkCounter, fadeCounter;
         float chainsActiveTime;
         private int[] connections;
-        private Dictionary<int, int> otherConnections = new Dictionary<int, int>();
+        private List<KeyValuePair<int, int>> otherConnections = new List<KeyValuePair<int, int>>();
         public List<AbstractCreature> creatures;
         private int totTime;
         public VoidChain[] voidChains;
@@ -92,11 +92,12 @@ namespace Selralin.food
                                 inBattle = true;
                                 for (int i = 0; i < connections.Length; i++)
                                 {
+                                    // Unconnected exits have nothing to cut. With two exits into
+                                    // one room, each finds the next back-link not yet cut.
+                                    if (connections[i] < 0) continue;
                                     int index = Array.IndexOf(this.room.world.GetAbstractRoom(connections[i]).connections, this.room.abstractRoom.index);
-                                    // Dictionary.Add throws if two exits lead to the same room.
-                                    // That exception is caught below and the battle is unwound.
-                                    otherConnections.Add(connections[i], index);
                                     this.room.world.GetAbstractRoom(connections[i]).connections[index] = -1;
+                                    otherConnections.Add(new KeyValuePair<int, int>(connections[i], index));
                                     this.room.abstractRoom.connections[i] = -1;
                                 }
 
@@ -170,6 +171,8 @@ namespace Selralin.food
                 {
                     foreach (var i in creatures)
                     {
+                        // A creature deleted on any tick is marked gone before RemoveAll drops it.
+                        if (i != null && i.state.alive && i.slatedForDeletion) FoodHook.battleHud.RemoveCreature(i);
                         if (i != null && !i.state.alive)
                         {
                             FoodHook.battleHud.Die(i, false);

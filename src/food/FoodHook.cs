@@ -341,6 +341,7 @@ internal static class FoodHook
     {
         orig(self, manager);
         fadeCounter = 0;
+        InBattleRoom.Clear();
         if (self.IsStorySession && self.session.characterStats.name == SlugName.Food)
             world = self.world;
     }

@@ -13,7 +13,9 @@ public class BattleTests
     static Room Arena(int[] connections, params (Type, int, int)[] creatures)
     {
         var room = Host.Play(SlugName.Food, "SU_B01", connections, Layout, [(Type.Slugcat, 1, 1), .. creatures]);
-        foreach (var index in connections.Distinct()) room.world.abstractRooms.Add(new AbstractRoom("SU_B0" + index, [1], index, room.world, null));
+        // Each neighbour links back once for each exit that leads to it.
+        foreach (var index in connections.Where(c => c >= 0).Distinct())
+            room.world.abstractRooms.Add(new AbstractRoom("SU_B0" + index, connections.Where(c => c == index).Select(_ => 1).ToArray(), index, room.world, null));
         return room;
     }
 
@@ -72,17 +74,62 @@ public class BattleTests
         Assert.DoesNotContain(room.updateList, o => o is BattleManager);
     }
 
+    [Theory]
+    [InlineData(new[] { 10, -1 }, 1)]
+    [InlineData(new[] { 12, 12 }, 2)]
+    public void ExitsThatLeadNowhereOrTwiceToOneRoomLockAndUnlock(int[] connections, int chains)
+    {
+        Host.Hostile(Type.GreenLizard);
+        var room = Arena(connections.ToArray(), (Type.GreenLizard, 2, 2));
+        var neighbour = room.world.GetAbstractRoom(connections[0]);
+        var backLinks = neighbour.connections.ToArray();
+
+        Host.Tick(room, 30);
+        Assert.Equal([1], FoodHook.InBattleRoom);
+        Assert.All(room.abstractRoom.connections.Concat(neighbour.connections), c => Assert.Equal(-1, c));
+        Assert.Equal(chains, room.updateList.OfType<VoidChain>().Count());
+        Assert.Single(room.game.cameras[0].hud.textPrompt.messages, m => m.text == "KILL THEM ALL");
+
+        room.abstractRoom.creatures.Last().realizedCreature.Die();
+        Host.Tick(room, 10);
+        Assert.Empty(FoodHook.InBattleRoom);
+        Assert.Equal(connections, room.abstractRoom.connections);
+        Assert.Equal(backLinks, neighbour.connections);
+    }
+
     [Fact]
     public void AnErrorDuringTheLockUnwindsIt()
     {
         Host.Hostile(Type.GreenLizard);
-        var room = Arena([2, 2], (Type.GreenLizard, 2, 2));
+        var room = Arena([2, 3], (Type.GreenLizard, 2, 2));
+        room.world.GetAbstractRoom(3).connections = [5];
 
         Host.Tick(room, 10);
         Assert.Empty(FoodHook.InBattleRoom);
         Assert.Empty(room.lockedShortcuts);
-        Assert.Equal([2, 2], room.abstractRoom.connections);
+        Assert.Equal([2, 3], room.abstractRoom.connections);
         Assert.Equal([1], room.world.GetAbstractRoom(2).connections);
+    }
+
+    [Fact]
+    public void AHostileDeletedMidBattleIsMarkedGoneAndANewGameHasNoBattle()
+    {
+        Host.Hostile(Type.GreenLizard);
+        var room = Arena([2, 3], (Type.GreenLizard, 2, 2), (Type.GreenLizard, 4, 2));
+        var icons = room.game.cameras[0].hud.fContainers[1].children;
+        Host.Tick(room, 13);
+        var deleted = room.abstractRoom.creatures.Last();
+        deleted.slatedForDeletion = true;
+        room.abstractRoom.creatures.Remove(deleted);
+
+        Host.Tick(room, 25);
+        Assert.Equal([1], FoodHook.InBattleRoom);
+        // Entries are matched by type, so the first lizard's icon is the one marked.
+        Assert.True(((FSprite)icons[0]).alpha < 0.5f);
+        Assert.Equal(1f, ((FSprite)icons[1]).alpha);
+
+        new RainWorldGame(room.game.manager);
+        Assert.Empty(FoodHook.InBattleRoom);
     }
 
     [Fact]
