@@ -50,6 +50,8 @@ internal static partial class SceneHook {
         On.Menu.MenuIllustration.LoadFile_string -= MenuIllustration_LoadFile_string;
         On.Menu.MenuDepthIllustration.ctor -= MenuDepthIllustration_ctor;
 
+        On.Room.NowViewed -= Room_NowViewed;
+
         Custom.rainWorld.Shaders.Remove("TimePausedGrid");
         Custom.rainWorld.Shaders.Remove("TimeShockWave");
         Custom.rainWorld.Shaders.Remove("HoloMenu");

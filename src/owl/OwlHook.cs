@@ -20,8 +20,7 @@ internal static class OwlHook
     public static List<UpdatableAndDeletable> pausedUpdateList;
     private static List<WeakReference<AbstractCreature>> overseers;
     /// <summary>
-    /// Unhooks the hooks added in OnModsInit, except the palette, sky and NowViewed hooks, which
-    /// stay attached.
+    /// Unhooks every hook added in OnModsInit.
     /// </summary>
     public static void Disable()
     {
@@ -36,6 +35,10 @@ internal static class OwlHook
         On.RoomCamera.PausedDrawUpdate -= RoomCamera_PausedDrawUpdate;
         On.Room.AddObject -= Room_AddObject;
         On.Room.Loaded -= Room_Loaded;
+        On.RoomCamera.UpdateDayNightPalette -= RoomCamera_UpdateDayNightPalette;
+        On.AboveCloudsView.Update -= AboveCloudsView_Update;
+        On.RoofTopView.Update -= RoofTopView_Update;
+        On.Room.NowViewed -= Room_NowViewed;
         On.Player.ctor -= Player_ctor;
         On.Player.Update -= Player_Update;
         On.Player.UpdateMSC -= Player_UpdateMSC;

@@ -1,5 +1,8 @@
+using System.Reflection;
 using Menu;
+using Selralin.all;
 using Selralin.food;
+using Selralin.owl;
 using SlugBase;
 using SlugBase.Assets;
 using Xunit;
@@ -29,11 +32,20 @@ public class PublicCallTests
         Assert.True(NotThisPlugin.Food && NotThisPlugin.FoodLoaded && NotThisPlugin.Owl && NotThisPlugin.OwlLoaded);
     }
 
+    /// <summary>Each hook of the four hook sets on an On or IL event, as event and method.</summary>
+    static List<string> Attached() => typeof(RainWorld).Assembly.GetTypes()
+        .Where(t => t.Namespace is "IL" || t.Namespace?.StartsWith("On") == true)
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+        .SelectMany(f => (((Delegate)f.GetValue(null))?.GetInvocationList() ?? []).Select(d => (f, d.Method)))
+        .Where(h => new[] { typeof(FoodHook), typeof(OwlHook), typeof(OwlGraphicsHook), typeof(SceneHook) }.Contains(h.Method.DeclaringType))
+        .Select(h => $"{h.f.DeclaringType}.{h.f.Name} {h.Method.DeclaringType.Name}.{h.Method.Name}").Order().ToList();
+
     [Fact]
     public void ForceDisableDetachesEveryPartAndForceInitBringsEachBackOnce()
     {
-        var room = Host.Play(SlugName.Owl, "SU_A01", [], Host.Box, (CreatureTemplate.Type.Slugcat, 2, 1));
+        var room = Host.Play(SlugName.Owl, "LC_junction", [], Host.Box, (CreatureTemplate.Type.Slugcat, 2, 1));
         var spear = Host.Spear(room, 3, 1);
+        var attached = Attached();
         NotThisPlugin.AddFood();
         NotThisPlugin.AddOwl();
 
@@ -41,12 +53,17 @@ public class PublicCallTests
         Assert.False(Registered(SlugName.Food, "slugcat-delicious") || Registered(SlugName.Owl, "slugcat-nightowl"));
         Assert.Null(Enums.Scene.HoloMenu);
         Assert.DoesNotContain("BattleManager", AbstractPhysicalObject.AbstractObjectType.values.entries);
-        Assert.Equal(0, Host.Hooks(typeof(On.Player), "Grabability"));
-        Assert.Equal(0, Host.Hooks(typeof(On.PlayerGraphics), "InitiateSprites"));
+        Assert.Empty(Attached());
+        var prompt = room.game.cameras[0].hud.textPrompt;
+        prompt.messages.Clear();
+        ((StoryGameSession)room.game.session).saveState.deathPersistentSaveData.ArtificerMaulTutorial = false;
+        room.game.cameras[0].MoveCamera(room, 0);
+        Assert.Empty(prompt.messages);
 
         NotThisPlugin.ForceInit();
         Assert.Contains("BattleManager", AbstractPhysicalObject.AbstractObjectType.values.entries);
-        Assert.Equal(2, Host.Hooks(typeof(On.Player), "Grabability"));
+        Assert.Equal(attached, Attached());
+        Assert.Equal(attached.Distinct(), attached);
         // A hook of each set runs again: the owl's, its graphics', the food's and the scenes'.
         var player = room.PlayersInRoom.Single();
         Assert.Equal(Player.ObjectGrabability.CantGrab, player.Grabability(spear));
