@@ -70,14 +70,16 @@ internal class OwlModule
 
         if (player.room != null)
         {
-            // Overseers within a Manhattan distance of 2 abstract tiles of the player.
+            // Live overseers that are not zipping, within a Manhattan distance of 2 abstract tiles
+            // of the player.
             var overseers = player.room.abstractRoom.creatures
                 .Where(i => (i.creatureTemplate.type == CreatureTemplate.Type.Overseer 
-                && Custom.ManhattanDistance(i.pos, player.abstractCreature.pos) <= 2));
+                && Custom.ManhattanDistance(i.pos, player.abstractCreature.pos) <= 2
+                && i.realizedCreature is Overseer { dead: false } o && o.mode != Overseer.Mode.Zipping));
             if (overseers.Any())
             {
-                // Overseers can be killed only while time is stopped; only the first one in range
-                // is handled each tick.
+                // Overseers can be killed only while time is stopped; only the first one that can
+                // be caught is handled each tick.
                 if (player.room.game.paused)
                 {
                     var overseer = overseers.First().realizedCreature as Overseer;

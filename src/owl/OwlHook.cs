@@ -547,11 +547,12 @@ internal static class OwlHook
                     // input (0,-1).
                     if (self.input[0].x == -intVector2.x && self.input[0].y == -intVector2.y && data.shortCutType == ShortcutData.Type.NPCTransportation)
                     {
-                        self.enteringShortCut = new IntVector2?(intVector);
                         // The destination is a random NPC passage in the same room, other than the
-                        // one being entered. First() throws if the room has only this one NPC
-                        // passage, so at least two are assumed.
-                        self.NPCTransportationDestination = self.room.GetWorldCoordinate(self.room.shortcuts.Where(i => i.shortCutType == ShortcutData.Type.NPCTransportation && i.StartTile != data.StartTile).OrderBy(i => UnityEngine.Random.value).First().StartTile);
+                        // one being entered. With no other one, the passage is not entered.
+                        var destination = self.room.shortcuts.Where(i => i.shortCutType == ShortcutData.Type.NPCTransportation && i.StartTile != data.StartTile).OrderBy(i => UnityEngine.Random.value).Select(i => (IntVector2?)i.StartTile).FirstOrDefault();
+                        if (!destination.HasValue) continue;
+                        self.enteringShortCut = new IntVector2?(intVector);
+                        self.NPCTransportationDestination = self.room.GetWorldCoordinate(destination.Value);
                     }
                 }
             }

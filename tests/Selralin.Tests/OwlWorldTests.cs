@@ -83,6 +83,14 @@ public class OwlWorldTests
         Host.Tick(room, 1);
         Assert.Equal(room.GetWorldCoordinate(new IntVector2(6, 1)), player.NPCTransportationDestination);
         Assert.Equal(1, room.game.shortcuts.transportVessels.Single().wait);
+
+        // The only NPC passage of a room leads nowhere else: the owl does not enter it.
+        room = Host.Play(SlugName.Owl, "SU_P02", [], ["#######", "#.....#", "#.....#", "#N#####"], (Type.Slugcat, 1, 1));
+        player = room.PlayersInRoom.Single();
+        player.input[0].y = -1;
+        Host.Tick(room, 1);
+        Assert.Null(player.enteringShortCut);
+        Assert.Empty(room.game.shortcuts.transportVessels);
     }
 
     [Fact]

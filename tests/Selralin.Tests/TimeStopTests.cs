@@ -12,11 +12,14 @@ public class TimeStopTests
     static void Press(Player player, bool held = true) => player.input[0] = new Player.InputPackage { jmp = held, pckp = held };
 
     [Fact]
-    public void PickUpAndJumpStopTimeAndTheOwlEatsAnOverseerInReach()
+    public void PickUpAndJumpStopTimeAndTheOwlEatsEachOverseerInReach()
     {
-        var room = Owl();
+        // Two overseers in reach, one zipping in reach and one out of reach.
+        var room = Host.Play(SlugName.Owl, "SU_T01", [], Host.Box, (Type.Slugcat, 2, 1), (Type.Overseer, 4, 1), (Type.Overseer, 3, 1), (Type.Overseer, 3, 2), (Type.Overseer, 5, 2));
         var player = room.PlayersInRoom.Single();
-        var overseer = room.abstractRoom.creatures.Last().realizedCreature;
+        var overseers = room.abstractRoom.creatures.Skip(1).Select(c => (Overseer)c.realizedCreature).ToList();
+        var overseer = overseers[0];
+        overseers[2].mode = Overseer.Mode.Zipping;
         Press(player);
 
         Host.Tick(room, 1);
@@ -30,8 +33,12 @@ public class TimeStopTests
         Assert.Equal(1, player.quarterFoodPoints);
         Assert.InRange(room.updateList.OfType<LightningBolt>().Count(), 3, 5);
         Assert.Single(room.updateList.OfType<ShockWave>());
+        Host.Tick(room, 1);
+        Assert.True(overseers[1].dead);
+        Assert.Equal(2, player.quarterFoodPoints);
+        Assert.False(overseers[2].dead || overseers[3].dead);
 
-        Host.Tick(room, 138);
+        Host.Tick(room, 137);
         Assert.True(room.game.paused);
         Host.Tick(room, 1);
         Assert.False(room.game.paused);
