@@ -165,7 +165,7 @@ namespace Selralin
 		{
 			public static void Register()
 			{
-				HoloMenu = new MenuDepthIllustration.MenuShader("HoloMenu", false);
+				HoloMenu = new MenuDepthIllustration.MenuShader("HoloMenu", true);
 
 			}
 

@@ -170,7 +170,7 @@ public class NoYouDontWantToLookThisHook {
         public override void Singal(MenuObject sender, string message) {
             if (message != null) {
                 if (message == "OK") {
-                    if (onOK != null) {
+                    if (onOK != null && !isPressed) {
                         onOK();
                         // The dialog stays open after OK, because Update closes it once the load
                         // finishes.

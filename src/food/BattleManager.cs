@@ -64,6 +64,7 @@ namespace Selralin.food
 
                                 int num = 0;
                                 voidChains = new VoidChain[shortcut.Length];
+                                chainsActiveTime = 0;
                                 for (int j = 0; j < shortcut.Length; j++)
                                 {
                                     // Chain j links shortcut j to j-1, wrapping round so the

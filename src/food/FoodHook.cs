@@ -609,7 +609,7 @@ internal static class FoodHook
                     item.dieCounter++;
                 }
 
-                if (!item.fadeIn) continue;
+                if (!item.fadeIn || item.isDie) continue;
                 item.dieCounter--;
                 if (item.dieCounter == 0) item.fadeIn = false;
             }

@@ -34,9 +34,9 @@ internal class OwlModule
         // The counter runs from 160 down to -400: the first 160 ticks are the stop itself and the
         // next 400 are the cooldown.
         if(timeStopCounter > ResetTime) timeStopCounter--;
-        // Once the stop has run out, unpause and tell the effect to play its fade-out; the effect
-        // removes itself 31 paused ticks later.
-        if (timeStopCounter <= 0 && player.room != null && player.room.game.paused)
+        // Once the stop has run out, the module that started it unpauses and tells the effect to
+        // play its fade-out; the effect removes itself 31 paused ticks later.
+        if (timeStopCounter <= 0 && effect != null && player.room != null && player.room.game.paused)
         {
             player.room.game.paused = false;
             effect.Stop();
@@ -66,7 +66,7 @@ internal class OwlModule
                 player.room.PlaySound(MoreSlugcatsEnums.MSCSoundID.Core_On, player.mainBodyChunk.pos, 1, 1);
             }
         }
-        else isPressed = false;
+        else if (!player.input[0].jmp || !player.input[0].pckp) isPressed = false;
 
         if (player.room != null)
         {
@@ -188,7 +188,7 @@ internal class TimeStopEffect : CosmeticSprite, IPausedUpdate
     {
         if (slatedForDeletetion)
         {
-            sLeaser.RemoveAllSpritesFromContainer();
+            sLeaser.CleanSpritesAndRemove();
         }
 
         Vector2 pos = Vector2.Lerp(player.mainBodyChunk.lastPos, player.mainBodyChunk.pos, timeStacker);

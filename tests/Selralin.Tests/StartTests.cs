@@ -14,6 +14,7 @@ public class StartTests
         Assert.Same(rainWorld, Custom.rainWorld);
         Assert.Contains("BattleManager", AbstractPhysicalObject.AbstractObjectType.values.entries);
         Assert.NotNull(Enums.Scene.HoloMenu);
+        Assert.Contains("HoloMenu", Menu.MenuDepthIllustration.MenuShader.values.entries);
         foreach (var shader in new[] { "TimePausedGrid", "TimeShockWave", "HoloMenu" })
             Assert.Equal(shader, rainWorld.Shaders[shader].shader.name);
         // Each hook set is attached: the food and owl hooks, the scenes, the sleep screen's offers.

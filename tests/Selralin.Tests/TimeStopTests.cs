@@ -70,6 +70,19 @@ public class TimeStopTests
         Assert.True(room.game.paused);
     }
 
+    [Fact]
+    public void OnlyTheOwlThatStoppedTimeEndsTheStop()
+    {
+        var room = Host.Play(SlugName.Owl, "SU_T01", [], Host.Box, (Type.Slugcat, 2, 1), (Type.Slugcat, 4, 1));
+        Press(room.PlayersInRoom[0]);
+        Host.Tick(room, 21);
+        Assert.True(room.game.paused);
+        Host.Tick(room, 138);
+        Assert.True(room.game.paused);
+        Host.Tick(room, 1);
+        Assert.False(room.game.paused);
+    }
+
     class Drawn : CosmeticSprite
     {
         public float timeStacker = -1f;

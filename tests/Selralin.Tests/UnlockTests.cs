@@ -27,6 +27,8 @@ public class UnlockTests
     {
         var dialog = Assert.IsType<NoYouDontWantToLookThisHook.DialogBox>(Assert.Single(screen.manager.sideProcesses));
         dialog.Singal(dialog.okButton, "OK");
+        // A second OK before the load ends starts nothing more.
+        dialog.Singal(dialog.okButton, "OK");
         Assert.Equal("You made your Choice...", dialog.descriptionLabel.label.text);
         for (var i = 0; i < 1000 && screen.manager.upcomingProcess == null; i++)
         {
@@ -79,7 +81,7 @@ public class UnlockTests
         Assert.True(CustomScene.Registry.TryGet(new MenuScene.SceneID("slugcat-nightowl"), out _));
         Assert.Equal(SlugName.Owl, rainWorld.progression.miscProgressionData.currentlySelectedSinglePlayerSlugcat);
         Assert.Equal(SlugName.Owl, JollyCoop.JollyCustom.JollyOptions(0).playerClass);
-        Assert.Contains("nightowl", File.ReadAllText(Directory.GetFiles(Paths.ConfigPath).Single()));
+        Assert.Equal("nightowl\n", File.ReadAllText(Directory.GetFiles(Paths.ConfigPath).Single()));
     }
 
     [Fact]
