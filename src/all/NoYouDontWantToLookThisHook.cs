@@ -56,8 +56,8 @@ public class NoYouDontWantToLookThisHook {
         if (self.killsDisplay != null && self.killsDisplay.killTrophies.Count >= 10
             && !NotThisPlugin.Food
             && self.IsSleepScreen
-            && self.saveState.deathPersistentSaveData.winState.GetTracker(WinState.EndgameID.Outlaw, false) is WinState.IntegerTracker i
-            && i.progress == i.max
+            && self.saveState.deathPersistentSaveData.winState.GetTracker(WinState.EndgameID.Outlaw, false) is WinState.IntegerTracker outlaw
+            && outlaw.progress == outlaw.max
         ) {
             // Keeping the dialog in box lets Update pick the target character and close the dialog
             // later.
@@ -76,8 +76,8 @@ public class NoYouDontWantToLookThisHook {
             && self.killsDisplay == null
             && !NotThisPlugin.Owl
             && self.IsSleepScreen
-            && self.saveState.deathPersistentSaveData.winState.GetTracker(WinState.EndgameID.Saint, false) is WinState.IntegerTracker x
-            && x.progress == x.max
+            && self.saveState.deathPersistentSaveData.winState.GetTracker(WinState.EndgameID.Saint, false) is WinState.IntegerTracker saint
+            && saint.progress == saint.max
         ) {
             // The second offer requires a malnourished sleep, no kill display and a complete Saint
             // tracker.
@@ -88,9 +88,9 @@ public class NoYouDontWantToLookThisHook {
                 self.PlaySound(MoreSlugcatsEnums.MSCSoundID.Cap_Bump_Vengeance, 0f, 1.2f, 0.9f);
             }, () => {
                 }){
-                // Any non-zero hue marks this dialog as the Owl offer, because Update tests box.h
-                // == 0 to choose the character.
-                h = 0.45882353f
+                // Any non-zero hue marks this dialog as the Owl offer, because Update tests
+                // box.hue == 0 to choose the character.
+                hue = 0.45882353f
                 }
             );
         }
@@ -105,29 +105,29 @@ public class NoYouDontWantToLookThisHook {
             // The cached save state is dropped so the Load condition reads the chosen character's
             // save instead.
             self.manager.rainWorld.progression.currentSaveState = null;
-            self.manager.rainWorld.progression.miscProgressionData.currentlySelectedSinglePlayerSlugcat = box.h == 0 ? SlugName.Food : SlugName.Owl;
-            if (ModManager.JollyCoop) JollyCoop.JollyCustom.JollyOptions(0).playerClass = box.h == 0 ? SlugName.Food : SlugName.Owl;
+            self.manager.rainWorld.progression.miscProgressionData.currentlySelectedSinglePlayerSlugcat = box.hue == 0 ? SlugName.Food : SlugName.Owl;
+            if (ModManager.JollyCoop) JollyCoop.JollyCustom.JollyOptions(0).playerClass = box.hue == 0 ? SlugName.Food : SlugName.Owl;
             self.manager.menuSetup.startGameCondition = ProcessManager.MenuSetup.StoryGameInitCondition.Load;
             self.manager.RequestMainProcessSwitch(ProcessManager.ProcessID.Game);
-            // Setting counter3 to zero starts the dialog's fade-out, and the dialog stops itself
-            // 40 frames later.
-            box.counter3 = 0;
+            // Setting fadeOutCounter to zero starts the dialog's fade-out, and the dialog stops
+            // itself 40 frames later.
+            box.fadeOutCounter = 0;
             box = null;
         }
     }
 
     /// <summary>
-    /// A confirm dialog that fades in, pulses in hue h, and fades out through its counters.
+    /// A confirm dialog that fades in, pulses in its hue, and fades out through its counters.
     /// </summary>
     public class DialogBox : DialogConfirm {
         int counter;
-        int counter2;
+        int pressedCounter;
         /// <summary>
         /// A value of -1 means no fade-out yet. The fade factor is then about 0.999, since
         /// (-1/30)^2 is near 0.001.
         /// </summary>
-        public int counter3 = -1;
-        public float h;
+        public int fadeOutCounter = -1;
+        public float hue;
         bool isPressed;
 
         public DialogBox(string description, ProcessManager manager, Action onOK, Action onCancel) : base(description, manager, onOK, onCancel) {
@@ -139,32 +139,28 @@ public class NoYouDontWantToLookThisHook {
         public override void Update() {
             base.Update();
             counter++;
-            if (isPressed) counter2++;
-            if (counter3 != -1) counter3++;
+            if (isPressed) pressedCounter++;
+            if (fadeOutCounter != -1) fadeOutCounter++;
 
-            FLabel label = descriptionLabel.label;
-            RoundedRect rect = cancelButton.roundedRect;
-            RoundedRect rect2 = okButton.roundedRect;
-            RoundedRect rect3 = roundedRect;
             // Fade-in follows sqrt(counter/30): 0.5 at frame 7.5 and full at frame 30. Fade-out
-            // reaches zero when counter3 hits 30.
-            rect3.fillAlpha = rect2.fillAlpha = rect.fillAlpha = label.alpha = darkSprite.alpha = Mathf.Clamp01(Mathf.Pow(counter / 30f, 0.5f))
-                * Mathf.Clamp01(1 - Mathf.Pow(counter3 / 30f, 2)); 
+            // reaches zero when fadeOutCounter hits 30.
+            roundedRect.fillAlpha = okButton.roundedRect.fillAlpha = cancelButton.roundedRect.fillAlpha = descriptionLabel.label.alpha = darkSprite.alpha = Mathf.Clamp01(Mathf.Pow(counter / 30f, 0.5f))
+                * Mathf.Clamp01(1 - Mathf.Pow(fadeOutCounter / 30f, 2)); 
             // The border pulses with a period of 160 frames.
-            HSLColor lightColor = HSLColor.Lerp(new(h, 1f, 0.25f * darkSprite.alpha), new(h, 1f, 1f * darkSprite.alpha), (Mathf.Sin(counter / 80f * Mathf.PI) + 1f) / 2f);
+            HSLColor lightColor = HSLColor.Lerp(new(hue, 1f, 0.25f * darkSprite.alpha), new(hue, 1f, 1f * darkSprite.alpha), (Mathf.Sin(counter / 80f * Mathf.PI) + 1f) / 2f);
             roundedRect.borderColor = lightColor;
-            descriptionLabel.label.color = Custom.HSL2RGB(h, 1f, 0.5f) * darkSprite.alpha;
+            descriptionLabel.label.color = Custom.HSL2RGB(hue, 1f, 0.5f) * darkSprite.alpha;
 
-            // After OK, the OK button dims over 30 frames using counter2.
-            lightColor.lightness *= Mathf.Clamp01(1f - Mathf.Pow(counter2 / 30f, 2f));
+            // After OK, the OK button dims over 30 frames using pressedCounter.
+            lightColor.lightness *= Mathf.Clamp01(1f - Mathf.Pow(pressedCounter / 30f, 2f));
             okButton.roundedRect.borderColor = lightColor;
             okButton.labelColor = lightColor;
 
-            HSLColor lightColor2 = HSLColor.Lerp(new(0, 0f, 0.25f * darkSprite.alpha), new(h, 0f, 1f * darkSprite.alpha*Mathf.Clamp01(1 - Mathf.Pow(counter2 / 30f, 2))), (Mathf.Sin(counter / 80f * Mathf.PI) + 1f) / 2f);
-            cancelButton.roundedRect.borderColor = lightColor2;
-            cancelButton.labelColor = lightColor2;
+            HSLColor cancelColor = HSLColor.Lerp(new(0, 0f, 0.25f * darkSprite.alpha), new(hue, 0f, 1f * darkSprite.alpha*Mathf.Clamp01(1 - Mathf.Pow(pressedCounter / 30f, 2))), (Mathf.Sin(counter / 80f * Mathf.PI) + 1f) / 2f);
+            cancelButton.roundedRect.borderColor = cancelColor;
+            cancelButton.labelColor = cancelColor;
             // Frames 30 to 40 keep the fully faded dialog on screen before it closes.
-            if (counter3 >= 40) manager.StopSideProcess(this);
+            if (fadeOutCounter >= 40) manager.StopSideProcess(this);
         }
 
         public override void Singal(MenuObject sender, string message) {

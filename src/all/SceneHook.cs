@@ -16,9 +16,9 @@ internal static partial class SceneHook {
     static AssetBundle images;
     public static void OnModsInit() {
         images = AssetBundle.LoadFromMemory(NotThisRes.notthisassets);
-        Custom.rainWorld.Shaders.Add("TimePausedGrid", FShader.CreateShader("TimePausedGrid", images.LoadAsset<Shader>($"TimePausedGrid")));
-        Custom.rainWorld.Shaders.Add("TimeShockWave", FShader.CreateShader("TimeShockWave", images.LoadAsset<Shader>($"TimeShockWave")));
-        Custom.rainWorld.Shaders.Add("HoloMenu", FShader.CreateShader("HoloMenu", images.LoadAsset<Shader>($"HoloMenu")));
+        Custom.rainWorld.Shaders.Add("TimePausedGrid", FShader.CreateShader("TimePausedGrid", images.LoadAsset<Shader>("TimePausedGrid")));
+        Custom.rainWorld.Shaders.Add("TimeShockWave", FShader.CreateShader("TimeShockWave", images.LoadAsset<Shader>("TimeShockWave")));
+        Custom.rainWorld.Shaders.Add("HoloMenu", FShader.CreateShader("HoloMenu", images.LoadAsset<Shader>("HoloMenu")));
         // Unloading with false frees the bundle data but keeps the shaders already loaded from it.
         images.Unload(false);
 

@@ -50,7 +50,7 @@ public class UnlockTests
 
         var dialog = Accept(screen);
 
-        Assert.Equal(0f, dialog.h);
+        Assert.Equal(0f, dialog.hue);
         Assert.True(SlugBaseCharacter.Registry.TryGet(SlugName.Food, out _));
         Assert.True(CustomScene.Registry.TryGet(new MenuScene.SceneID("slugcat-delicious"), out _));
         Assert.Null(rainWorld.progression.currentSaveState);
@@ -76,7 +76,7 @@ public class UnlockTests
 
         var dialog = Accept(screen);
 
-        Assert.NotEqual(0f, dialog.h);
+        Assert.NotEqual(0f, dialog.hue);
         Assert.True(SlugBaseCharacter.Registry.TryGet(SlugName.Owl, out _));
         Assert.True(CustomScene.Registry.TryGet(new MenuScene.SceneID("slugcat-nightowl"), out _));
         Assert.Equal(SlugName.Owl, rainWorld.progression.miscProgressionData.currentlySelectedSinglePlayerSlugcat);
