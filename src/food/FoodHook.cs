@@ -17,7 +17,7 @@ internal static class FoodHook
     public static float origGhost;
     public static Texture2D texA;
     public static Texture2D texB;
-    private static int fadeCounter;
+    private static int pulseCounter;
 
     private static PlayerColor eyeColor = new("Eyes");
     public static float hellEffect = -1f;
@@ -50,7 +50,7 @@ internal static class FoodHook
 
         On.AbstractCreature.OpportunityToEnterDen += AbstractCreature_OpportunityToEnterDen;
 
-        On.MovementConnection.ctor += MovementConnection_ctor1;
+        On.MovementConnection.ctor += MovementConnection_ctor;
 
         On.AbstractRoom.AttractionForCreature += AbstractRoom_AttractionForCreature;
 
@@ -111,7 +111,7 @@ internal static class FoodHook
 
         On.AbstractCreature.OpportunityToEnterDen -= AbstractCreature_OpportunityToEnterDen;
 
-        On.MovementConnection.ctor -= MovementConnection_ctor1;
+        On.MovementConnection.ctor -= MovementConnection_ctor;
 
         On.AbstractRoom.AttractionForCreature -= AbstractRoom_AttractionForCreature;
 
@@ -147,7 +147,7 @@ internal static class FoodHook
         On.Lizard.Violence -= Lizard_Violence;
     }
 
-    private static void MovementConnection_ctor1(On.MovementConnection.orig_ctor orig, ref MovementConnection self,
+    private static void MovementConnection_ctor(On.MovementConnection.orig_ctor orig, ref MovementConnection self,
         MovementConnection.MovementType type,
         WorldCoordinate startCoord, WorldCoordinate destinationCoord, int distance)
     {
@@ -166,9 +166,9 @@ internal static class FoodHook
             {
                 // IndexOf returns -1 when the destination tile is not a shortcut entrance; that
                 // case is also downgraded.
-                var c = Array.IndexOf(world.GetAbstractRoom(startCoord.room).realizedRoom.shortcutsIndex,
+                var shortcutIndex = Array.IndexOf(world.GetAbstractRoom(startCoord.room).realizedRoom.shortcutsIndex,
                     new IntVector2(destinationCoord.x, destinationCoord.y));
-                if (c == -1 || world.GetAbstractRoom(startCoord.room).realizedRoom.shortcuts[c].shortCutType !=
+                if (shortcutIndex == -1 || world.GetAbstractRoom(startCoord.room).realizedRoom.shortcuts[shortcutIndex].shortCutType !=
                     ShortcutData.Type.Normal)
                     type = MovementConnection.MovementType.Standard;
             }
@@ -190,17 +190,15 @@ internal static class FoodHook
             // blend toward a pulsing red by hellEffect; other messages go from grey toward red.
             if (!(!self.gameOverMode && self.cycleTick <= -1) || self.messages.Count > 0 && self.messages[0].darken)
             {
-                var color = Menu.Menu.MenuRGB(Menu.Menu.MenuColors.MediumGrey);
-                var color2 = Menu.Menu.MenuRGB(Menu.Menu.MenuColors.White);
-                var t = 0.5f + 0.5f * Mathf.Sin(Mathf.Lerp(self.lastSin, self.sin, timeStacker) / 60f * (float)Math.PI *
-                                                2f);
-                var color3 = Color.Lerp(color, color2, t);
+                var grey = Menu.Menu.MenuRGB(Menu.Menu.MenuColors.MediumGrey);
+                var white = Menu.Menu.MenuRGB(Menu.Menu.MenuColors.White);
+                var pulse = 0.5f + 0.5f * Mathf.Sin(Mathf.Lerp(self.lastSin, self.sin, timeStacker) / 60f * (float)Math.PI *
+                                                    2f);
+                var pulsingGrey = Color.Lerp(grey, white, pulse);
 
-                var color4 = new Color(0.7f, 0.1f, 0.1f);
-                var color5 = new Color(1f, 0.2f, 0.2f);
-                var t2 = 0.5f + 0.5f * Mathf.Sin(Mathf.Lerp(self.lastSin, self.sin, timeStacker) / 60f *
-                    (float)Math.PI * 2f);
-                self.label.color = Color.Lerp(color3, Color.Lerp(color4, color5, t2), hellEffect);
+                var darkRed = new Color(0.7f, 0.1f, 0.1f);
+                var lightRed = new Color(1f, 0.2f, 0.2f);
+                self.label.color = Color.Lerp(pulsingGrey, Color.Lerp(darkRed, lightRed, pulse), hellEffect);
             }
             else
             {
@@ -322,7 +320,7 @@ internal static class FoodHook
             // mixes this in over the palette's black.
             self.color = Color.Lerp(palette.blackColor,
                 Color.Lerp(Color.red, new Color(1f, 0.7f, 0.7f),
-                    (Mathf.Sin(fadeCounter * (float)Math.PI / 40f / 2f + self.bodyChunks[0].pos.x / 300f) + 1f) /
+                    (Mathf.Sin(pulseCounter * (float)Math.PI / 40f / 2f + self.bodyChunks[0].pos.x / 300f) + 1f) /
                     2f), hellEffect);
             if (self.bugSpear)
             {
@@ -340,7 +338,7 @@ internal static class FoodHook
         ProcessManager manager)
     {
         orig(self, manager);
-        fadeCounter = 0;
+        pulseCounter = 0;
         InBattleRoom.Clear();
         if (self.IsStorySession && self.session.characterStats.name == SlugName.Food)
             world = self.world;
@@ -349,7 +347,7 @@ internal static class FoodHook
     private static void RainWorldGame_Update(On.RainWorldGame.orig_Update orig, RainWorldGame self)
     {
         orig(self);
-        fadeCounter++;
+        pulseCounter++;
         if (self.cameras[0].hud != null && self.session.characterStats.name == SlugName.Food)
         {
             self.cameras[0].hud.rainMeter.fade = 1f;
@@ -492,20 +490,20 @@ internal static class FoodHook
 
     private static bool Player_CanIPickThisUp(On.Player.orig_CanIPickThisUp orig, Player self, PhysicalObject obj)
     {
-        var num = 0;
-        // num counts held items that need more than one hand. The character may pick up a weapon
-        // unless both hands are busy or such an item is already held, unless the new item needs
-        // two hands or fewer.
+        var heavyGrasps = 0;
+        // heavyGrasps counts held items that need more than one hand. The character may pick up a
+        // weapon unless both hands are busy or such an item is already held, unless the new item
+        // needs two hands or fewer.
         for (var j = 0; j < 2; j++)
             if (self.grasps[j] != null)
             {
                 if (self.grasps[j].grabbed == obj)
                     return false;
                 if (self.Grabability(self.grasps[j].grabbed) > Player.ObjectGrabability.OneHand)
-                    num++;
+                    heavyGrasps++;
             }
 
-        var num2 = (int)self.Grabability(obj);
+        var grabability = (int)self.Grabability(obj);
         if (ModManager.CoopAvailable && !Custom.rainWorld.options.friendlySteal)
             if (obj.grabbedBy.Any(x => x.grabber is Player))
                 return false;
@@ -516,15 +514,15 @@ internal static class FoodHook
             return false;
         }
 
-        if (obj is Weapon && self.slugcatStats.name == SlugName.Food)
+        if (obj is Weapon weapon && self.slugcatStats.name == SlugName.Food)
         {
-            if (((Weapon)obj).mode == Weapon.Mode.Thrown)
+            if (weapon.mode == Weapon.Mode.Thrown)
                 return false;
 
-            if (((PlayerCarryableItem)obj).forbiddenToPlayer > 0)
+            if (weapon.forbiddenToPlayer > 0)
                 return false;
 
-            return num != 2 && (num <= 0 || (int)num2 <= 2);
+            return heavyGrasps != 2 && (heavyGrasps <= 0 || grabability <= 2);
         }
 
         return orig(self, obj);
@@ -536,7 +534,7 @@ internal static class FoodHook
         float damage, float stunBonus)
     {
         // Explosions deal triple damage to this character.
-        if (self is Player eWe && eWe.slugcatStats.name == SlugName.Food &&
+        if (self is Player player && player.slugcatStats.name == SlugName.Food &&
             type == Creature.DamageType.Explosion)
             damage *= 3f;
 
@@ -546,12 +544,12 @@ internal static class FoodHook
     private static bool Spear_HitSomething(On.Spear.orig_HitSomething orig, Spear self,
         SharedPhysics.CollisionResult result, bool eu)
     {
-        if (result.obj is Player eWe && eWe.slugcatStats.name == SlugName.Food)
+        if (result.obj is Player player && player.slugcatStats.name == SlugName.Food)
         {
             // A spear hitting this character always applies a stab with zero damage and a stun
             // bonus of 20. The spear lodges there and the hit counts as handled, so the original
             // damage is never applied.
-            eWe.Violence(self.firstChunk, self.firstChunk.vel * self.firstChunk.mass * 2f, result.chunk,
+            player.Violence(self.firstChunk, self.firstChunk.vel * self.firstChunk.mass * 2f, result.chunk,
                 result.onAppendagePos, Creature.DamageType.Stab, 0f, 20f);
             self.LodgeInCreature(result, eu);
 
@@ -645,17 +643,17 @@ internal static class FoodHook
 
         public void AddCreature(AbstractCreature creature)
         {
-            var icon_ = new IconSymbol.IconSymbolData(creature.creatureTemplate.type, AbstractPhysicalObject.AbstractObjectType.Creature, 0);
-            FSprite sprite = null;
-            sprites.Add(sprite = new FSprite(CreatureSymbol.SpriteNameOfCreature(icon_))
+            var icon = new IconSymbol.IconSymbolData(creature.creatureTemplate.type, AbstractPhysicalObject.AbstractObjectType.Creature, 0);
+            var sprite = new FSprite(CreatureSymbol.SpriteNameOfCreature(icon))
             {
                 isVisible = true,
                 alpha = 1f,
-                color = CreatureSymbol.ColorOfCreature(icon_),
+                color = CreatureSymbol.ColorOfCreature(icon),
                 anchorX = 1f,
                 anchorY = 1f,
                 scale = 1.1f
-            });
+            };
+            sprites.Add(sprite);
             // Starts at 39 so the icon fades in from almost transparent.
             infos.Add(new CreatureInfo(creature.creatureTemplate.type){fadeIn = true, dieCounter = 39});
 
@@ -687,12 +685,12 @@ internal static class FoodHook
         public override void Draw(float timeStacker)
         {
             if (sprites == null) return;
-            var h = 0f;
+            var offset = 0f;
             for (var i = 0; i < sprites.Count; i++)
             {
                 sprites[i].alpha = hellEffect;
                 sprites[i].y = hud.rainWorld.screenSize.y - 40f;
-                sprites[i].x = hud.rainWorld.screenSize.x - 20 - h;
+                sprites[i].x = hud.rainWorld.screenSize.x - 20 - offset;
                 if (infos[i].isDie || infos[i].fadeIn)
                 {
                     // Only creatures killed in the room tint toward red. Creatures marked gone
@@ -709,7 +707,7 @@ internal static class FoodHook
                 // Each icon shifts the next one left by its width scaled by (1 -
                 // sqrt(dieCounter/40)). A fully live icon takes its whole width; at dieCounter 10
                 // it takes half, and at 40 it takes none, so the row closes up as icons fade out.
-                h += sprites[i].width - Mathf.Pow(infos[i].dieCounter / 40f, 0.5f) * sprites[i].width;
+                offset += sprites[i].width - Mathf.Pow(infos[i].dieCounter / 40f, 0.5f) * sprites[i].width;
             }
         }
 
