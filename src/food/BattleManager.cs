@@ -21,14 +21,14 @@ namespace Selralin.food
         private int[] connections;
         private List<KeyValuePair<int, int>> otherConnections = new List<KeyValuePair<int, int>>();
         public List<AbstractCreature> creatures;
-        private int totTime;
+        private int totalTime;
         public VoidChain[] voidChains;
         public Player player;
         public override void Update(bool eu)
         {
             base.Update(eu);
             checkCounter++;
-            totTime++;
+            totalTime++;
             try
             {
                 // The creature scan runs only every 10 ticks, while the per-tick fades below run
@@ -40,7 +40,7 @@ namespace Selralin.food
                     if (room.PlayersInRoom?.Count(i => i?.slugcatStats.name == SlugName.Food) != 0)
                     {
                         player = room.PlayersInRoom.First(i => i.slugcatStats.name == SlugName.Food);
-                        var tmpCreatures = room.abstractRoom.creatures
+                        var hostiles = room.abstractRoom.creatures
                             .Where(i => i.state.alive 
                             && (i.creatureTemplate.relationships[CreatureTemplate.Type.Slugcat.Index].type == CreatureTemplate.Relationship.Type.Eats || i.creatureTemplate.relationships[CreatureTemplate.Type.Slugcat.Index].type == CreatureTemplate.Relationship.Type.SocialDependent)
                             && !i.creatureTemplate.IsCicada
@@ -52,34 +52,32 @@ namespace Selralin.food
                             .ToList();
                         if (!inBattle)
                         {
-                            creatures = tmpCreatures;
-                            if (creatures.Count() != 0)
+                            creatures = hostiles;
+                            if (creatures.Count != 0)
                             {
                                 room.game.cameras[0].hud.textPrompt.AddMessage("KILL THEM ALL", 0, 180, false, true);
-                                var shortcut = room.shortcuts
+                                var exits = room.shortcuts
                                     .Where(i => (i.shortCutType == ShortcutData.Type.RoomExit && room.abstractRoom.connections[i.destNode] >= 0) || i.shortCutType == ShortcutData.Type.NPCTransportation)
                                     .OrderBy(i => Random.value)
                                     .ToArray();
 
 
-                                int num = 0;
-                                voidChains = new VoidChain[shortcut.Length];
+                                voidChains = new VoidChain[exits.Length];
                                 chainsActiveTime = 0;
-                                for (int j = 0; j < shortcut.Length; j++)
+                                for (int j = 0; j < exits.Length; j++)
                                 {
                                     // Chain j links shortcut j to j-1, wrapping round so the
                                     // chains form a loop; with only one shortcut, a chain joins
                                     // that entrance to itself.
-                                    int num2 = (j == 0) ? (shortcut.Length - 1) : (j - 1);
+                                    int previous = (j == 0) ? (exits.Length - 1) : (j - 1);
                                     // The chain is anchored 15 units out of the entrance hole,
                                     // along its facing direction.
-                                    Vector2 a = room.MiddleOfTile(shortcut[j].StartTile) + IntVector2.ToVector2(room.ShorcutEntranceHoleDirection(shortcut[j].StartTile)) * 15f;
-                                    Vector2 b = room.MiddleOfTile(shortcut[num2].StartTile) + IntVector2.ToVector2(room.ShorcutEntranceHoleDirection(shortcut[num2].StartTile)) * 15f;
-                                    room.lockedShortcuts.Add(room.shortcutsIndex[Array.IndexOf(room.shortcuts, shortcut[j])]);
+                                    Vector2 a = room.MiddleOfTile(exits[j].StartTile) + IntVector2.ToVector2(room.ShorcutEntranceHoleDirection(exits[j].StartTile)) * 15f;
+                                    Vector2 b = room.MiddleOfTile(exits[previous].StartTile) + IntVector2.ToVector2(room.ShorcutEntranceHoleDirection(exits[previous].StartTile)) * 15f;
+                                    room.lockedShortcuts.Add(room.shortcutsIndex[Array.IndexOf(room.shortcuts, exits[j])]);
                                     VoidChain voidChain = new VoidChain(room, a, b);
                                     room.AddObject(voidChain);
-                                    voidChains[num] = voidChain;
-                                    num++;
+                                    voidChains[j] = voidChain;
                                 }
                                 FoodHook.battleHud.InitAllBattle(creatures);
 
@@ -119,7 +117,7 @@ namespace Selralin.food
                                 if (!FoodHook.InBattleRoom.Contains(this.room.abstractRoom.index)) FoodHook.InBattleRoom.Add(this.room.abstractRoom.index);
                                 this.room.PlaySound(MoreSlugcatsEnums.MSCSoundID.Chain_Lock, 0f, 1f, UnityEngine.Random.value * 0.5f + 0.8f);
                                 this.room.PlaySound(MoreSlugcatsEnums.MSCSoundID.Chain_Lock, 0f, 1f, UnityEngine.Random.value * 0.5f + 0.8f);
-                                (this.room.game as RainWorldGame).manager.musicPlayer.GameRequestsSong(musicEvent);
+                                this.room.game.manager.musicPlayer.GameRequestsSong(musicEvent);
                                 this.room.game.cameras[0].hud.karmaMeter.scavDroppedTimer = 60;
                             }
                         }
@@ -127,10 +125,10 @@ namespace Selralin.food
                         {
                             // HUD entries are added for creatures that have appeared and removed
                             // for those that have died or been deleted since the last scan.
-                            foreach (var i in tmpCreatures.FindAll(i => !creatures.Contains(i))) FoodHook.battleHud.AddCreature(i);
-                            foreach (var i in creatures.FindAll(i => !tmpCreatures.Contains(i) && (!i.state.alive || i.slatedForDeletion))) FoodHook.battleHud.RemoveCreature(i);
+                            foreach (var i in hostiles.FindAll(i => !creatures.Contains(i))) FoodHook.battleHud.AddCreature(i);
+                            foreach (var i in creatures.FindAll(i => !hostiles.Contains(i) && (!i.state.alive || i.slatedForDeletion))) FoodHook.battleHud.RemoveCreature(i);
 
-                            creatures = tmpCreatures;
+                            creatures = hostiles;
                             // The room is unlocked by reversing every lock step: chains, locked
                             // shortcuts, own connections, then the neighbours' back-links.
                             if (creatures.Count == 0)
@@ -161,7 +159,7 @@ namespace Selralin.food
                                     songName = "Threat-Rubicon",
                                     type = StopMusicEvent.Type.SpecificSong
                                 };
-                                (room.game as RainWorldGame).manager.musicPlayer.GameRequestsSongStop(stop);
+                                room.game.manager.musicPlayer.GameRequestsSongStop(stop);
                                 this.room.PlaySound(MoreSlugcatsEnums.MSCSoundID.Chain_Break, 0f, 1f, UnityEngine.Random.value * 0.5f + 0.95f);
                                 this.room.PlaySound(MoreSlugcatsEnums.MSCSoundID.Chain_Break, 0f, 1f, UnityEngine.Random.value * 0.5f + 0.95f);
                             }
@@ -201,7 +199,7 @@ namespace Selralin.food
 
                             // The pulse has a period of 800 ticks, and its base brightness climbs
                             // to 0.5 over the first 80 active ticks.
-                            voidChains[i].colorFlash = Mathf.Sin(Mathf.PI * (totTime / 400f) - Mathf.PI) * 0.25f + 0.25f + 0.5f * Mathf.Min(1f, chainsActiveTime / 80f);
+                            voidChains[i].colorFlash = Mathf.Sin(Mathf.PI * (totalTime / 400f) - Mathf.PI) * 0.25f + 0.25f + 0.5f * Mathf.Min(1f, chainsActiveTime / 80f);
                         }
                     }
                     // The hell effect ramps up over 25 ticks during a battle and back down after
