@@ -36,11 +36,11 @@ namespace Selralin.owl
 
                 if (CanCreate)
                 {
-                    var a = datas.Where(i => i.CanUse);
-                    if (a.Any())
+                    var unused = datas.Where(i => i.CanUse);
+                    if (unused.Any())
                     {
-                        a.First().BuildNewPos(player.bodyChunks[1].pos,player.bodyChunks[1].vel);
-                        counter = (int)(UnityEngine.Random.Range(2, 7)*RWCustom.Custom.LerpMap(player.bodyChunks[1].vel.magnitude,20,0,0.5f,2));
+                        unused.First().BuildNewPos(player.bodyChunks[1].pos,player.bodyChunks[1].vel);
+                        counter = (int)(UnityEngine.Random.Range(2, 7)*Custom.LerpMap(player.bodyChunks[1].vel.magnitude,20,0,0.5f,2));
                     }
                 }
             }
@@ -58,7 +58,7 @@ namespace Selralin.owl
 
         public void InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
         {
-            sLeaser.sprites = new FSprite[90];
+            sLeaser.sprites = new FSprite[Length * 2 + Line];
             for (int i = 0; i < Length; i++)
             {
                 sLeaser.sprites[i] = new FSprite("Futile_White");
@@ -113,29 +113,29 @@ namespace Selralin.owl
                 }
             }
 
-            int C = 0;
+            int lines = 0;
 
             //添加星际蒙皮索敌范围特效
             foreach (var cr in room.abstractRoom.creatures.Where(i=>i.creatureTemplate.type == CreatureTemplate.Type.Overseer && i.state.alive))
             {
-                if (C == Line)
+                if (lines == Line)
                     break;
 
-                if (cr.realizedCreature is Overseer a && (a as Overseer).mode == Overseer.Mode.Zipping)
+                if (cr.realizedCreature is Overseer overseer && overseer.mode == Overseer.Mode.Zipping)
                     continue;
 
-                var dis = RWCustom.Custom.Dist(player.mainBodyChunk.pos, cr.realizedCreature.mainBodyChunk.pos);
-                sLeaser.sprites[OverseerLine(C)].SetPosition(player.mainBodyChunk.pos - camPos);
-                sLeaser.sprites[OverseerLine(C)].height = dis;
-                sLeaser.sprites[OverseerLine(C)].rotation = RWCustom.Custom.VecToDeg(RWCustom.Custom.DirVec(player.mainBodyChunk.pos, cr.realizedCreature.mainBodyChunk.pos));
-                sLeaser.sprites[OverseerLine(C)].isVisible = true;
-                sLeaser.sprites[OverseerLine(C)].alpha = Mathf.InverseLerp(700F, 300F, dis);
-                sLeaser.sprites[OverseerLine(C)].color = Color.Lerp(Color.cyan, Color.red, Mathf.InverseLerp(250, 50, dis));
-                sLeaser.sprites[OverseerLine(C)].width = Mathf.Lerp(1.5f, 3, Mathf.InverseLerp(250, 50, dis));
-                C++;
+                var distance = Custom.Dist(player.mainBodyChunk.pos, cr.realizedCreature.mainBodyChunk.pos);
+                sLeaser.sprites[OverseerLine(lines)].SetPosition(player.mainBodyChunk.pos - camPos);
+                sLeaser.sprites[OverseerLine(lines)].height = distance;
+                sLeaser.sprites[OverseerLine(lines)].rotation = Custom.VecToDeg(Custom.DirVec(player.mainBodyChunk.pos, cr.realizedCreature.mainBodyChunk.pos));
+                sLeaser.sprites[OverseerLine(lines)].isVisible = true;
+                sLeaser.sprites[OverseerLine(lines)].alpha = Mathf.InverseLerp(700F, 300F, distance);
+                sLeaser.sprites[OverseerLine(lines)].color = Color.Lerp(Color.cyan, Color.red, Mathf.InverseLerp(250, 50, distance));
+                sLeaser.sprites[OverseerLine(lines)].width = Mathf.Lerp(1.5f, 3, Mathf.InverseLerp(250, 50, distance));
+                lines++;
             }
 
-            for (int v = C; v < Line; v++)
+            for (int v = lines; v < Line; v++)
                 sLeaser.sprites[OverseerLine(v)].isVisible = false;
         }
 

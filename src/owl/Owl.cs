@@ -92,12 +92,12 @@ internal class OwlModule
                         // it goes on updating while the game is paused.
                         OwlHook.pausedUpdateList.Add(overseer);
                         // Random.Range with ints excludes the upper bound, so 3 to 5 bolts.
-                        int num = UnityEngine.Random.Range(3, 6);
-                        for (int i = 0; i < num; i++)
+                        int bolts = UnityEngine.Random.Range(3, 6);
+                        for (int i = 0; i < bolts; i++)
                         {
-                            var l = new LightningBolt(overseer.mainBodyChunk.pos, Trace(player, overseer.mainBodyChunk.pos, overseer.mainBodyChunk.pos + Custom.RNV() * (float)UnityEngine.Random.Range(100, 200)), 0, 0.3f, UnityEngine.Random.Range(0.5f, 1.7f), 1f, 0.5555556f, false);
-                            player.room.AddObject(l);
-                            lightningList.Add(l);
+                            var bolt = new LightningBolt(overseer.mainBodyChunk.pos, Trace(player, overseer.mainBodyChunk.pos, overseer.mainBodyChunk.pos + Custom.RNV() * UnityEngine.Random.Range(100, 200)), 0, 0.3f, UnityEngine.Random.Range(0.5f, 1.7f), 1f, 0.5555556f, false);
+                            player.room.AddObject(bolt);
+                            lightningList.Add(bolt);
                         }
 
                         player.room.AddObject(new ShockWave(overseer.mainBodyChunk.pos, 300f * overseer.size, 0.1f, 7, true));
@@ -121,11 +121,11 @@ internal class OwlModule
     /// </summary>
     public Vector2 Trace(Player player, Vector2 start, Vector2 end)
     {
-        Vector2 a = Custom.DegToVec(Custom.AimFromOneVectorToAnother(start, end));
-        IntVector2? intVector = SharedPhysics.RayTraceTilesForTerrainReturnFirstSolid(player.room, start, end);
-        if (intVector != null)
+        Vector2 direction = Custom.DegToVec(Custom.AimFromOneVectorToAnother(start, end));
+        IntVector2? solidTile = SharedPhysics.RayTraceTilesForTerrainReturnFirstSolid(player.room, start, end);
+        if (solidTile != null)
         {
-            return player.room.MiddleOfTile(intVector.Value) - a * 7f;
+            return player.room.MiddleOfTile(solidTile.Value) - direction * 7f;
         }
         return end;
     }
@@ -193,17 +193,13 @@ internal class TimeStopEffect : CosmeticSprite, IPausedUpdate
 
         Vector2 pos = Vector2.Lerp(player.mainBodyChunk.lastPos, player.mainBodyChunk.pos, timeStacker);
 
-        float cos;
-        sLeaser.sprites[0].x = cos = pos.x - camPos.x;
-        sLeaser.sprites[1].x = cos;
-
-        sLeaser.sprites[0].y = cos = pos.y - camPos.y;
-        sLeaser.sprites[1].y = cos;
+        sLeaser.sprites[0].x = sLeaser.sprites[1].x = pos.x - camPos.x;
+        sLeaser.sprites[0].y = sLeaser.sprites[1].y = pos.y - camPos.y;
         if (!isEnd)
         {
             // Both sprites grow over 30 ticks with a circular ease-out; the grid ends at one tenth
             // of the screen width.
-            sLeaser.sprites[0].scale = Custom.LerpCircEaseOut(1f, RWCustom.Custom.rainWorld.screenSize.x / 10f, Mathf.Clamp01((counter + timeStacker) / 30f));
+            sLeaser.sprites[0].scale = Custom.LerpCircEaseOut(1f, Custom.rainWorld.screenSize.x / 10f, Mathf.Clamp01((counter + timeStacker) / 30f));
             sLeaser.sprites[1].scale = Custom.LerpCircEaseOut(1f, 120, Mathf.Clamp01((counter + timeStacker) / 30f));
 
             // Over the same 30 ticks the shockwave colour moves from purple toward dim blue.
