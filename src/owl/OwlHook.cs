@@ -102,65 +102,64 @@ internal static class OwlHook
         orig.Invoke(self, eu);
         if (self.room.game.session.characterStats.name == SlugName.Owl)
         {
-            float num = 1320f;
-            // num2 is day progress, 0 to 1 over the first 1320 ticks. num3 is dusk progress over
-            // the next 1320. num4 runs over 1650 ticks. At counter 1980, num3 is 0.5 and num4 is
-            // 0.4.
-            float num2 = self.room.world.rainCycle.dayNightCounter / num;
-            float num3 = (self.room.world.rainCycle.dayNightCounter - num) / num;
-            float num4 = (self.room.world.rainCycle.dayNightCounter - num) / (num * 1.25f);
+            float dayNightTime = 1320f;
+            // Day progress runs 0 to 1 over the first 1320 ticks, dusk progress over the next 1320
+            // and night progress over 1650. At counter 1980, dusk is 0.5 and night is 0.4.
+            float dayProgress = self.room.world.rainCycle.dayNightCounter / dayNightTime;
+            float duskProgress = (self.room.world.rainCycle.dayNightCounter - dayNightTime) / dayNightTime;
+            float nightProgress = (self.room.world.rainCycle.dayNightCounter - dayNightTime) / (dayNightTime * 1.25f);
 
-            Color color = new Color(0.16078432f, 0.23137255f, 0.31764707f);
-            Color color2 = new Color(0.0627451f, 0.38431373f, 0.3019608f);
-            Color color3 = new Color(0.04882353f, 0.0527451f, 0.06843138f);
-            Color color4 = new Color(0.75686276f, 0.46666667f, 0.45882353f);
-            Color color5 = new Color(0.078431375f, 0.14117648f, 0.21176471f);
+            Color dayAtmosphere = new Color(0.16078432f, 0.23137255f, 0.31764707f);
+            Color duskAtmosphere = new Color(0.0627451f, 0.38431373f, 0.3019608f);
+            Color nightAtmosphere = new Color(0.04882353f, 0.0527451f, 0.06843138f);
+            Color duskMultiply = new Color(0.75686276f, 0.46666667f, 0.45882353f);
+            Color nightMultiply = new Color(0.078431375f, 0.14117648f, 0.21176471f);
             // Under MSC in a Rivulet save, different dusk and tint colours are used.
             if (ModManager.MSC && self.room.game.IsStorySession && self.room.game.GetStorySession.saveStateNumber == MoreSlugcatsEnums.SlugcatStatsName.Rivulet)
             {
-                color2 = new Color(0.78039217f, 0.41568628f, 0.39607844f);
-                color4 = new Color(1f, 0.79f, 0.47f);
+                duskAtmosphere = new Color(0.78039217f, 0.41568628f, 0.39607844f);
+                duskMultiply = new Color(1f, 0.79f, 0.47f);
             }
             // These values stay null outside the ranges below, and then the shader globals are
             // left unchanged.
-            Color? color6 = null;
-            Color? color7 = null;
-            if (num2 > 0f && num2 < 1f)
+            Color? atmosphere = null;
+            Color? multiply = null;
+            if (dayProgress > 0f && dayProgress < 1f)
             {
-                self.daySky.alpha = 1f - num2;
-                color6 = Color.Lerp(color, color2, num2);
-                color7 = Color.Lerp(Color.white, color4, num2);
+                self.daySky.alpha = 1f - dayProgress;
+                atmosphere = Color.Lerp(dayAtmosphere, duskAtmosphere, dayProgress);
+                multiply = Color.Lerp(Color.white, duskMultiply, dayProgress);
             }
-            if (num2 >= 1f)
+            if (dayProgress >= 1f)
             {
                 self.daySky.alpha = 0f;
-                if (num3 > 0f && num3 < 1f)
+                if (duskProgress > 0f && duskProgress < 1f)
                 {
-                    self.duskSky.alpha = 1f - num3;
-                    color6 = Color.Lerp(color2, color3, num3);
+                    self.duskSky.alpha = 1f - duskProgress;
+                    atmosphere = Color.Lerp(duskAtmosphere, nightAtmosphere, duskProgress);
                 }
-                if (num3 >= 1f)
+                if (duskProgress >= 1f)
                 {
                     self.duskSky.alpha = 0f;
-                    color6 = color3;
+                    atmosphere = nightAtmosphere;
                 }
-                if (num4 > 0f && num4 < 1f)
+                if (nightProgress > 0f && nightProgress < 1f)
                 {
-                    color7 = Color.Lerp(color4, color5, num4);
+                    multiply = Color.Lerp(duskMultiply, nightMultiply, nightProgress);
                 }
-                if (num4 >= 1f)
+                if (nightProgress >= 1f)
                 {
-                    color7 = color5;
+                    multiply = nightMultiply;
                 }
             }
-            if (color6 != null)
+            if (atmosphere != null)
             {
-                self.atmosphereColor = color6.Value;
+                self.atmosphereColor = atmosphere.Value;
                 Shader.SetGlobalVector("_AboveCloudsAtmosphereColor", self.atmosphereColor);
             }
-            if (color7 != null)
+            if (multiply != null)
             {
-                Shader.SetGlobalVector("_MultiplyColor", color7.Value);
+                Shader.SetGlobalVector("_MultiplyColor", multiply.Value);
             }
         }
     }
@@ -170,30 +169,30 @@ internal static class OwlHook
         orig.Invoke(self, eu);
         if (self.room.game.session.characterStats.name == SlugName.Owl)
         {
-            float num = 1320f;
-            float num2 = self.room.world.rainCycle.dayNightCounter / num;
-            float num3 = (self.room.world.rainCycle.dayNightCounter - num) / num;
-            float num4 = (self.room.world.rainCycle.dayNightCounter - num) / (num * 1.25f);
+            float dayNightTime = 1320f;
+            float dayProgress = self.room.world.rainCycle.dayNightCounter / dayNightTime;
+            float duskProgress = (self.room.world.rainCycle.dayNightCounter - dayNightTime) / dayNightTime;
+            float nightProgress = (self.room.world.rainCycle.dayNightCounter - dayNightTime) / (dayNightTime * 1.25f);
 
-            Color color = new Color(0.16078432f, 0.23137255f, 0.31764707f);
-            Color color2 = new Color(0.5176471f, 0.3254902f, 0.40784314f);
-            Color color3 = new Color(0.04882353f, 0.0527451f, 0.06843138f);
-            Color color4 = new Color(1f, 0.79f, 0.47f);
-            Color color5 = new Color(0.078431375f, 0.14117648f, 0.21176471f);
+            Color dayAtmosphere = new Color(0.16078432f, 0.23137255f, 0.31764707f);
+            Color duskAtmosphere = new Color(0.5176471f, 0.3254902f, 0.40784314f);
+            Color nightAtmosphere = new Color(0.04882353f, 0.0527451f, 0.06843138f);
+            Color duskMultiply = new Color(1f, 0.79f, 0.47f);
+            Color nightMultiply = new Color(0.078431375f, 0.14117648f, 0.21176471f);
             if (ModManager.MSC && self.room.game.IsStorySession && self.room.game.GetStorySession.saveStateNumber == MoreSlugcatsEnums.SlugcatStatsName.Rivulet)
             {
-                color2 = new Color(0.7564706f, 0.3756863f, 0.3756863f);
-                color4 = new Color(1f, 0.79f, 0.47f);
+                duskAtmosphere = new Color(0.7564706f, 0.3756863f, 0.3756863f);
+                duskMultiply = new Color(1f, 0.79f, 0.47f);
             }
-            Color? color6 = null;
-            Color? color7 = null;
+            Color? atmosphere = null;
+            Color? multiply = null;
             // Spire lights and lightning fade in with dusk progress, clamped to 1, and are off
             // before dusk.
             if (self.spireLights != null)
             {
-                if (num3 > 0f)
+                if (duskProgress > 0f)
                 {
-                    self.spireLights.alpha = Mathf.Min(1f, num3);
+                    self.spireLights.alpha = Mathf.Min(1f, duskProgress);
                 }
                 else
                 {
@@ -202,51 +201,51 @@ internal static class OwlHook
             }
             if (self.pebblesLightning != null)
             {
-                if (num3 > 0f)
+                if (duskProgress > 0f)
                 {
-                    self.pebblesLightning.intensityMultiplier = Mathf.Min(1f, num3);
+                    self.pebblesLightning.intensityMultiplier = Mathf.Min(1f, duskProgress);
                 }
                 else
                 {
                     self.pebblesLightning.intensityMultiplier = 0f;
                 }
             }
-            if (num2 > 0f && num2 < 1f)
+            if (dayProgress > 0f && dayProgress < 1f)
             {
-                self.daySky.alpha = 1f - num2;
-                color6 = Color.Lerp(color, color2, num2);
-                color7 = Color.Lerp(Color.white, color4, num2);
+                self.daySky.alpha = 1f - dayProgress;
+                atmosphere = Color.Lerp(dayAtmosphere, duskAtmosphere, dayProgress);
+                multiply = Color.Lerp(Color.white, duskMultiply, dayProgress);
             }
-            if (num2 >= 1f)
+            if (dayProgress >= 1f)
             {
                 self.daySky.alpha = 0f;
-                if (num3 > 0f && num3 < 1f)
+                if (duskProgress > 0f && duskProgress < 1f)
                 {
-                    self.duskSky.alpha = 1f - num3;
-                    color6 = Color.Lerp(color2, color3, num3);
+                    self.duskSky.alpha = 1f - duskProgress;
+                    atmosphere = Color.Lerp(duskAtmosphere, nightAtmosphere, duskProgress);
                 }
-                if (num3 >= 1f)
+                if (duskProgress >= 1f)
                 {
                     self.duskSky.alpha = 0f;
-                    color6 = color3;
+                    atmosphere = nightAtmosphere;
                 }
-                if (num4 > 0f && num4 < 1f)
+                if (nightProgress > 0f && nightProgress < 1f)
                 {
-                    color7 = Color.Lerp(color4, color5, num4);
+                    multiply = Color.Lerp(duskMultiply, nightMultiply, nightProgress);
                 }
-                if (num4 >= 1f)
+                if (nightProgress >= 1f)
                 {
-                    color7 = color5;
+                    multiply = nightMultiply;
                 }
             }
-            if (color6 != null)
+            if (atmosphere != null)
             {
-                self.atmosphereColor = color6.Value;
+                self.atmosphereColor = atmosphere.Value;
                 Shader.SetGlobalVector("_AboveCloudsAtmosphereColor", self.atmosphereColor);
             }
-            if (color7 != null)
+            if (multiply != null)
             {
-                Shader.SetGlobalVector("_MultiplyColor", color7.Value);
+                Shader.SetGlobalVector("_MultiplyColor", multiply.Value);
             }
         }
     }
@@ -269,10 +268,10 @@ internal static class OwlHook
                 {
                     self.room.roomSettings.GetEffect(RoomSettings.RoomEffect.Type.SkyAndLightBloom).amount = 0;
                 }
-                float paletteblend = self.paletteBlend;
-                self.paletteBlend = Mathf.Lerp(paletteblend, 1f, (float)self.room.world.rainCycle.dayNightCounter / dayNightTime);
+                float storedBlend = self.paletteBlend;
+                self.paletteBlend = Mathf.Lerp(storedBlend, 1f, self.room.world.rainCycle.dayNightCounter / dayNightTime);
                 self.ApplyFade();
-                self.paletteBlend = paletteblend;
+                self.paletteBlend = storedBlend;
             }
             else if (self.room.world.rainCycle.dayNightCounter == dayNightTime)
             {
@@ -287,7 +286,7 @@ internal static class OwlHook
                 {
                     self.ChangeBothPalettes(self.paletteB, self.room.world.rainCycle.duskPalette, 0f);
                 }
-                self.paletteBlend = Mathf.InverseLerp(dayNightTime, dayNightTime * multiplier1, (float)self.room.world.rainCycle.dayNightCounter);
+                self.paletteBlend = Mathf.InverseLerp(dayNightTime, dayNightTime * multiplier1, self.room.world.rainCycle.dayNightCounter);
                 self.ApplyFade();
             }
             else if (self.room.world.rainCycle.dayNightCounter == dayNightTime * multiplier1)
@@ -300,7 +299,7 @@ internal static class OwlHook
                 {
                     self.ChangeBothPalettes(self.room.world.rainCycle.duskPalette, self.room.world.rainCycle.nightPalette, 0f);
                 }
-                self.paletteBlend = Mathf.InverseLerp(dayNightTime * multiplier1, dayNightTime * multiplier2, (float)self.room.world.rainCycle.dayNightCounter) * (self.effect_dayNight * 0.99f);
+                self.paletteBlend = Mathf.InverseLerp(dayNightTime * multiplier1, dayNightTime * multiplier2, self.room.world.rainCycle.dayNightCounter) * (self.effect_dayNight * 0.99f);
                 self.ApplyFade();
             }
             else if (self.room.world.rainCycle.dayNightCounter == dayNightTime * multiplier2)
@@ -426,19 +425,19 @@ internal static class OwlHook
             pos += room.hardLevelGfxOffset;
             // Leasers flagged for deletion are removed before drawing, so deleted objects are not
             // drawn again during the pause.
-            room.spriteLeasers.RemoveAll(new Predicate<RoomCamera.SpriteLeaser>(((i) => i.deleteMeNextFrame)));
-            foreach (RoomCamera.SpriteLeaser j in room.spriteLeasers)
+            room.spriteLeasers.RemoveAll(i => i.deleteMeNextFrame);
+            foreach (RoomCamera.SpriteLeaser leaser in room.spriteLeasers)
             {
                 // The owl's graphics, lights, lightning and IPausedUpdate objects get the real
                 // timeStacker so they keep animating while paused. Everything else is drawn at a
                 // fixed stacker of 1, so it stays frozen at its last frame.
-                if ((j.drawableObject is PlayerGraphics player2 && player2.player.slugcatStats.name == SlugName.Owl) || j.drawableObject is LightSource || j.drawableObject is LightningBolt || j.drawableObject is IPausedUpdate)
+                if ((leaser.drawableObject is PlayerGraphics graphics && graphics.player.slugcatStats.name == SlugName.Owl) || leaser.drawableObject is LightSource || leaser.drawableObject is LightningBolt || leaser.drawableObject is IPausedUpdate)
                 {
-                    j.Update(timeStacker, room, pos);
+                    leaser.Update(timeStacker, room, pos);
                 }
                 else
                 {
-                    j.Update(1f, room, pos);
+                    leaser.Update(1f, room, pos);
                 }
             }
         }
@@ -451,13 +450,13 @@ internal static class OwlHook
         // story game. Other rooms stay frozen.
         if (self.game.paused && self == self.game.cameras[0].room && self.game.StoryCharacter == SlugName.Owl)
         {
-            RoomCamera room = self.game.cameras[0];
-            room.GetCameraBestIndex();
-            room.virtualMicrophone.Update();
-            if (room.applyPosChangeWhenTextureIsLoaded) room.ApplyPositionChange();
-            for (int i = 0; i < room.spriteLeasers.Count; i++)
+            RoomCamera camera = self.game.cameras[0];
+            camera.GetCameraBestIndex();
+            camera.virtualMicrophone.Update();
+            if (camera.applyPosChangeWhenTextureIsLoaded) camera.ApplyPositionChange();
+            for (int i = 0; i < camera.spriteLeasers.Count; i++)
             {
-                if (room.spriteLeasers[i].drawableObject is PlayerGraphics player && player.player.slugcatStats.name == SlugName.Owl)
+                if (camera.spriteLeasers[i].drawableObject is PlayerGraphics player && player.player.slugcatStats.name == SlugName.Owl)
                 {
                     // Player.Update, the abstract update and the graphics update are called by
                     // hand, because the normal update loop is halted while the game is paused.
@@ -466,7 +465,7 @@ internal static class OwlHook
                     player.player.graphicsModule.Update();
                     player.player.GraphicsModuleUpdated(true, false);
                 }
-                else if (room.spriteLeasers[i].drawableObject is LightSource lightSource && lightSource.tiedToObject is Player)
+                else if (camera.spriteLeasers[i].drawableObject is LightSource lightSource && lightSource.tiedToObject is Player)
                 {
                     lightSource.Update(false);
                     // A player-tied light is kept alive here, so it is not removed while it is
@@ -510,12 +509,12 @@ internal static class OwlHook
         self.pushers = new List<ShortcutHelper.ShortcutPusher>();
         for (int i = 0; i < room.shortcuts.Length; i++)
         {
-            bool flag = room.shortcuts[i].shortCutType != ShortcutData.Type.Normal && room.shortcuts[i].shortCutType != ShortcutData.Type.RoomExit && room.shortcuts[i].shortCutType != ShortcutData.Type.NPCTransportation;
+            bool isPusher = room.shortcuts[i].shortCutType != ShortcutData.Type.Normal && room.shortcuts[i].shortCutType != ShortcutData.Type.RoomExit && room.shortcuts[i].shortCutType != ShortcutData.Type.NPCTransportation;
             if (room.shortcuts[i].shortCutType == ShortcutData.Type.RoomExit && !room.world.singleRoomWorld && !room.abstractRoom.gate && room.shortcuts[i].destNode >= 0 && room.shortcuts[i].destNode < room.abstractRoom.connections.Length && room.abstractRoom.connections[room.shortcuts[i].destNode] == -1)
             {
-                flag = true;
+                isPusher = true;
             }
-            self.pushers.Add(new ShortcutHelper.ShortcutPusher(room, flag, room.shortcuts[i].StartTile, room.ShorcutEntranceHoleDirection(room.shortcuts[i].StartTile)));
+            self.pushers.Add(new ShortcutHelper.ShortcutPusher(room, isPusher, room.shortcuts[i].StartTile, room.ShorcutEntranceHoleDirection(room.shortcuts[i].StartTile)));
         }
         // Each pair is linked once, with j < k, so neighbours are not registered twice.
         for (int j = 0; j < self.pushers.Count; j++)
@@ -537,21 +536,21 @@ internal static class OwlHook
         {
             for (int i = 0; i < 2; i++)
             {
-                IntVector2 intVector = self.room.GetTilePosition(self.bodyChunks[i].pos) + new IntVector2(self.input[0].x, self.input[0].y);
-                if (!self.enteringShortCut.HasValue && self.room.GetTile(intVector).Terrain == Room.Tile.TerrainType.ShortcutEntrance)
+                IntVector2 tile = self.room.GetTilePosition(self.bodyChunks[i].pos) + new IntVector2(self.input[0].x, self.input[0].y);
+                if (!self.enteringShortCut.HasValue && self.room.GetTile(tile).Terrain == Room.Tile.TerrainType.ShortcutEntrance)
                 {
-                    IntVector2 intVector2 = self.room.ShorcutEntranceHoleDirection(intVector);
-                    ShortcutData data = self.room.shortcutData(intVector);
+                    IntVector2 holeDirection = self.room.ShorcutEntranceHoleDirection(tile);
+                    ShortcutData data = self.room.shortcutData(tile);
                     // This branch is taken only when the input points straight into the hole,
                     // opposite to its outward direction. For example, a hole facing (0,1) needs
                     // input (0,-1).
-                    if (self.input[0].x == -intVector2.x && self.input[0].y == -intVector2.y && data.shortCutType == ShortcutData.Type.NPCTransportation)
+                    if (self.input[0].x == -holeDirection.x && self.input[0].y == -holeDirection.y && data.shortCutType == ShortcutData.Type.NPCTransportation)
                     {
                         // The destination is a random NPC passage in the same room, other than the
                         // one being entered. With no other one, the passage is not entered.
                         var destination = self.room.shortcuts.Where(i => i.shortCutType == ShortcutData.Type.NPCTransportation && i.StartTile != data.StartTile).OrderBy(i => UnityEngine.Random.value).Select(i => (IntVector2?)i.StartTile).FirstOrDefault();
                         if (!destination.HasValue) continue;
-                        self.enteringShortCut = new IntVector2?(intVector);
+                        self.enteringShortCut = tile;
                         self.NPCTransportationDestination = self.room.GetWorldCoordinate(destination.Value);
                     }
                 }
@@ -577,10 +576,10 @@ internal static class OwlHook
             // changes nothing.
             c.Emit(OpCodes.Ldloc_S, (byte)6);
             c.Emit(OpCodes.Ldarg_0);
-            c.EmitDelegate((bool bo, ShortcutData type, Player player) =>
+            c.EmitDelegate((bool isNormal, ShortcutData shortcut, Player player) =>
             {
-                if (player.slugcatStats.name == SlugName.Owl && type.shortCutType == ShortcutData.Type.NPCTransportation) bo = true;
-                return bo;
+                if (player.slugcatStats.name == SlugName.Owl && shortcut.shortCutType == ShortcutData.Type.NPCTransportation) isNormal = true;
+                return isNormal;
             });
         }
         else Debug.LogError("Player TerrainImpact IL hook error");
@@ -597,10 +596,10 @@ internal static class OwlHook
             // stops the match.
             c.Emit(OpCodes.Ldloc_1);
             c.Emit(OpCodes.Ldarg_0);
-            c.EmitDelegate((bool bo, ShortcutData.Type type, Player player) =>
+            c.EmitDelegate((bool isRoomExit, ShortcutData.Type type, Player player) =>
             {
-                if (player.slugcatStats.name == SlugName.Owl && type == ShortcutData.Type.NPCTransportation) bo = false;
-                return bo;
+                if (player.slugcatStats.name == SlugName.Owl && type == ShortcutData.Type.NPCTransportation) isRoomExit = false;
+                return isRoomExit;
             });
         }
         else Debug.LogError("Player DirectIntoHoles IL hook error");
@@ -616,10 +615,10 @@ internal static class OwlHook
             // method, so the match has to follow any change to that method's local layout.
             c.Emit(OpCodes.Ldloc_S, (byte)31);
             c.Emit(OpCodes.Ldarg_0);
-            c.EmitDelegate((bool bo, ShortcutData.Type type, Player player) =>
+            c.EmitDelegate((bool isNormal, ShortcutData.Type type, Player player) =>
             {
-                if (player.slugcatStats.name == SlugName.Owl && type == ShortcutData.Type.NPCTransportation) bo = true;
-                return bo;
+                if (player.slugcatStats.name == SlugName.Owl && type == ShortcutData.Type.NPCTransportation) isNormal = true;
+                return isNormal;
             });
         }
         else Debug.LogError("Player Movement IL hook error");
